@@ -24,7 +24,6 @@ using static RoR2.ItemDisplayRuleSet;
 using RoR2.HudOverlay;
 using Xerath;
 using Xerath.Misc;
-using Xerath.Construction;
 
 #pragma warning disable 
 namespace Xerath
@@ -243,7 +242,7 @@ namespace Xerath
             modelLocator.preserveModel = false;
 
             // Character model
-            ChildLocator childLocator = model.GetComponent<ChildLocator>();
+            ChildLocator characterChildLocator = model.GetComponent<ChildLocator>();
             CharacterModel characterModel = model.AddComponent<CharacterModel>();
             // Every skinned mesh in the model becomes one renderer entry, each with a fresh
             // material built from its own main texture.
@@ -330,7 +329,7 @@ namespace Xerath
 
             // The capsule comes from a child named "collider" in the model's ChildLocator, so the
             // model must define that child or this line throws.
-            CapsuleCollider capsuleCollider = childLocator.FindChild("collider").GetComponent<CapsuleCollider>();
+            CapsuleCollider capsuleCollider = characterChildLocator.FindChild("collider").GetComponent<CapsuleCollider>();
             capsuleCollider.isTrigger = false;
             capsuleCollider.material = null;
 

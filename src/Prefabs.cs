@@ -8,6 +8,7 @@ using UnityEngine.AddressableAssets;
 using ThreeEyedGames;
 using HG.BlendableTypes;
 using R2API;
+using Xerath.Misc;
 namespace Xerath
 {
     /// <summary>
