@@ -299,7 +299,7 @@ namespace RoR2
 
         public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName)
         {
-            return gameObject.GetComponentsInChildren<EntityStateMachine>().FirstOrDefault(m => m.customName == customName);
+            return gameObject.GetComponents<EntityStateMachine>().FirstOrDefault(m => m.customName == customName);
         }
         EntityState NewMainState() { return (EntityState)Activator.CreateInstance(mainStateType.stateType ?? typeof(Idle)); }
         void Start() { SetState(NewMainState()); }
