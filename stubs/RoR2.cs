@@ -18,10 +18,10 @@ using Object = UnityEngine.Object;
 namespace RoR2
 {
     public enum HullClassification { Human }
-    public enum TeamIndex { None = -1, Neutral, Player, Monster }
+    public enum TeamIndex { Player }
     public enum EffectIndex { Invalid = -1 }
     public enum DamageColorIndex { Default }
-    public enum AttackerFiltering { Default, AlwaysHit, NeverHitSelf }
+    public enum AttackerFiltering { Default, NeverHitSelf }
     [Flags] public enum DamageType { Generic = 0, Stun1s = 1 << 5, SlowOnHit = 1 << 8 }
 
     public struct LayerIndex
@@ -334,7 +334,7 @@ namespace RoR2
 
     public class EffectData
     {
-        public Vector3 origin, start;
+        public Vector3 origin;
         public Quaternion rotation = Quaternion.identity;
         public float scale = 1f;
     }
@@ -353,11 +353,8 @@ namespace RoR2
         }
         public static void SimpleMuzzleFlash(GameObject effectPrefab, GameObject obj, string muzzleName, bool transmit)
         {
-            SpawnEffect(effectPrefab, new EffectData { origin = FindMuzzle(obj, muzzleName).position }, transmit);
-        }
-        internal static Transform FindMuzzle(GameObject obj, string muzzleName)
-        {
-            return obj.GetComponent<ModelLocator>().modelTransform.GetComponent<ChildLocator>().FindChild(muzzleName);
+            Transform muzzle = obj.GetComponent<ModelLocator>().modelTransform.GetComponent<ChildLocator>().FindChild(muzzleName);
+            SpawnEffect(effectPrefab, new EffectData { origin = muzzle.position }, transmit);
         }
     }
     public static class EffectCatalog
@@ -371,17 +368,17 @@ namespace RoR2
     public class ScaleParticleSystemDuration : MonoBehaviour { public float newDuration; }
     public class ObjectScaleCurve : MonoBehaviour { public float timeMax; }
 
-    // Draws a cubic curve from its own position, leaving along v0, to endTransform, arriving along v1.
+    // Draws a cubic curve from its own position, leaving along v0, to endTransform.
     public class BezierCurveLine : MonoBehaviour
     {
-        public Vector3 v0, v1;
+        public Vector3 v0;
         public Transform endTransform;
         public Vector3[] vertexList = new Vector3[0];
         LineRenderer lineRenderer;
         void Awake() { lineRenderer = GetComponent<LineRenderer>(); }
         void Update()
         {
-            Vector3 p0 = transform.position, p3 = endTransform.position, p1 = p0 + v0, p2 = p3 + v1;
+            Vector3 p0 = transform.position, p3 = endTransform.position, p1 = p0 + v0, p2 = p3;
             vertexList = new Vector3[lineRenderer.numPositions];
             for (int i = 0; i < vertexList.Length; i++)
             {
@@ -410,7 +407,7 @@ namespace RoR2
             Vector3 end = hitSomething ? hit.point : origin + aimVector.normalized * maxDistance;
             Debug.Log("bullet attack damage " + Util.F(damage) + " force " + Util.F(force) + " max distance " + Util.F(maxDistance) + " radius " + Util.F(radius)
                 + " crit " + isCrit + " tracer " + tracerEffectPrefab.name + " to " + end);
-            EffectManager.SpawnEffect(tracerEffectPrefab, new EffectData { origin = end, start = EffectManager.FindMuzzle(weapon, muzzleName).position }, false);
+            EffectManager.SpawnEffect(tracerEffectPrefab, new EffectData { origin = end }, false);
             if (hitSomething) EffectManager.SpawnEffect(hitEffectPrefab, new EffectData { origin = end }, false);
         }
     }
@@ -585,7 +582,7 @@ namespace EntityStates
     public class EntityState
     {
         public EntityStateMachine outer;
-        public float fixedAge, age;
+        public float fixedAge;
         protected GameObject gameObject { get { return outer.gameObject; } }
         protected Transform transform { get { return outer.transform; } }
         protected CharacterBody characterBody { get { return GetComponent<CharacterBody>(); } }
@@ -601,7 +598,7 @@ namespace EntityStates
         public virtual void OnEnter() { }
         public virtual void OnExit() { }
         public virtual void FixedUpdate() { fixedAge += Time.fixedDeltaTime; }
-        public virtual void Update() { age += Time.deltaTime; }
+        public virtual void Update() { }
         public virtual InterruptPriority GetMinimumInterruptPriority() { return InterruptPriority.Any; }
         public static void Destroy(Object obj) { Object.Destroy(obj); }
 
@@ -616,11 +613,11 @@ namespace EntityStates
 
     public class BaseState : EntityState
     {
-        protected float damageStat, attackSpeedStat, critStat, moveSpeedStat;
+        protected float damageStat, attackSpeedStat, critStat;
         public override void OnEnter()
         {
             CharacterBody body = characterBody;
-            if (body) { damageStat = body.damage; attackSpeedStat = body.attackSpeed; critStat = body.crit; moveSpeedStat = body.moveSpeed; }
+            if (body) { damageStat = body.damage; attackSpeedStat = body.attackSpeed; critStat = body.crit; }
         }
         protected Ray GetAimRay() { return new Ray(inputBank.aimOrigin, inputBank.aimDirection); }
         protected bool RollCrit() { return Util.CheckRoll(critStat); }

@@ -133,7 +133,7 @@ public class XerathTests
         Assert.NotNull(Line("effect XerathTPProjectileHitEffect"));
         Assert.NotNull(Line("sound Play_Xerath_E_Hit"));
         Transform marker = Object.FindObjectsOfType<Transform>().Single(t => t.name == "TPLocEffect(Clone)");
-        Assert.InRange(Vector3.Distance(marker.position, new Vector3(0, 0, 30)), 0f, 1.5f);
+        Assert.InRange((marker.position - new Vector3(0, 0, 30)).magnitude, 0f, 1.5f);
         Assert.Equal("XERATH_UTILTP", Skills.utility.skillDef.skillNameToken);
         Assert.Equal(1, Skills.utility.stock);
     }
@@ -142,7 +142,7 @@ public class XerathTests
     public void RematerializeTeleportsToTheMark()
     {
         Play("aim 0 0 30", "press utility", "wait 1", "press utility");
-        Assert.InRange(Vector3.Distance(Body.footPosition, new Vector3(0, 0, 30)), 0f, 1.5f);
+        Assert.InRange((Body.footPosition - new Vector3(0, 0, 30)).magnitude, 0f, 1.5f);
         Assert.NotNull(Line("effect XerathTPEffect"));
         Assert.NotNull(Line("sound Play_Xerath_R_Cast2"));
         Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "TPLocEffect(Clone)");
