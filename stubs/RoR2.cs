@@ -366,7 +366,11 @@ namespace RoR2
     public class ShakeEmitter : MonoBehaviour { }
     public class Tracer : MonoBehaviour { public GameObject beamObject; }
     public class ScaleParticleSystemDuration : MonoBehaviour { public float newDuration; }
-    public class ObjectScaleCurve : MonoBehaviour { public float timeMax; }
+    public class ObjectScaleCurve : MonoBehaviour
+    {
+        public float timeMax;
+        void Start() { Debug.Log("effect " + name + " at " + transform.position + " grows over " + Util.F(timeMax) + " s"); }
+    }
 
     // Draws a cubic curve from its own position, leaving along v0, to endTransform.
     public class BezierCurveLine : MonoBehaviour

@@ -68,7 +68,9 @@ public class XerathTests
     public void ArcanopulseChargesThenFires()
     {
         Play("aim 0 0 20", "hold primary 1");
-        Assert.Contains("sound Play_Xerath_Q_Cast", string.Join("\n", Debug.lines));
+        Vector3 chargeMuzzle = host.body.GetComponent<ModelLocator>().modelTransform.GetComponent<ChildLocator>().FindChild("chargeMuzzle").position;
+        Assert.Equal("effect XerathChargeEffect(Clone) at " + chargeMuzzle + " grows over 2 s", Line("effect XerathChargeEffect"));
+        Assert.NotNull(Line("sound Play_Xerath_Q_Cast"));
         string loop = Line("sound Play_Xerath_Q_Loop");
         Assert.Contains("sound stopped playing id " + Number(loop, "playing id"), Debug.lines);
         string bullet = Line("bullet attack");
