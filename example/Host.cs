@@ -28,7 +28,7 @@ public class Host
     {
         if (registrations == null)
         {
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             foreach (Type type in Assembly.Load("Xerath").GetTypes())
             {
                 if (typeof(BaseUnityPlugin).IsAssignableFrom(type) && type.GetCustomAttribute<BepInPlugin>() != null)
