@@ -341,7 +341,6 @@ namespace RoR2
     public class EffectComponent : MonoBehaviour
     {
         public string soundName;
-        public EffectData effectData;
         void Start() { if (!string.IsNullOrEmpty(soundName)) AkSoundEngine.PostEvent(soundName, gameObject); }
     }
     public static class EffectManager
@@ -349,7 +348,7 @@ namespace RoR2
         public static void SpawnEffect(GameObject effectPrefab, EffectData effectData, bool transmit)
         {
             Debug.Log("effect " + effectPrefab.name + " at " + effectData.origin + " scale " + Util.F(effectData.scale));
-            Object.Instantiate(effectPrefab, effectData.origin, effectData.rotation).GetComponent<EffectComponent>().effectData = effectData;
+            Object.Instantiate(effectPrefab, effectData.origin, effectData.rotation);
         }
         public static void SimpleMuzzleFlash(GameObject effectPrefab, GameObject obj, string muzzleName, bool transmit)
         {
