@@ -47,9 +47,8 @@ namespace Xerath
             if (!rigidbody || positions.Length==0 || index==positions.Length)
                 return;
 
-            // Turns a little each frame by speed times frame time toward the vector from the
-            // target back to the projectile.
-            transform.rotation = Quaternion.LookRotation(  Vector3.RotateTowards(transform.forward, transform.position - positions[index], speed * Time.deltaTime, 0f)  );
+            // Turns a little each frame by speed times frame time toward the target.
+            transform.rotation = Quaternion.LookRotation(  Vector3.RotateTowards(transform.forward, positions[index] - transform.position, speed * Time.deltaTime, 0f)  );
             // Lerp uses speed as a fraction, so 0.5 covers half the remaining distance each frame,
             // and 1 or more reaches the point at once.
             transform.position = (Vector3.Lerp(transform.position, positions[index], speed));
@@ -139,7 +138,12 @@ namespace Xerath
         {
             pos = position;
             hasOverride = true;
-            // Each call makes a new marker, and only the latest is kept for removal.
+            // A new mark gets the full 3 seconds and replaces the earlier marker.
+            stopwatch = 0f;
+            if (tpLocationEffect)
+            {
+                Destroy(tpLocationEffect);
+            }
             tpLocationEffect = Object.Instantiate(Prefabs.tpLocEffect, position, Quaternion.Euler(90f,0f,0f) );
             if (skillLocator)
             {

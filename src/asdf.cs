@@ -9,6 +9,7 @@ using RoR2.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Events;
+using UnityEngine.Networking;
 namespace Xerath
 {
     /// <summary>
@@ -338,6 +339,17 @@ namespace Xerath
                 // duration.
                 outer.SetNextStateToMain();
             }
+        }
+        // The aimed point travels with the state, so other clients spawn the visual there too.
+        public override void OnSerialize(NetworkWriter writer)
+        {
+            base.OnSerialize(writer);
+            writer.Write(firePosition);
+        }
+        public override void OnDeserialize(NetworkReader reader)
+        {
+            base.OnDeserialize(reader);
+            firePosition = reader.ReadVector3();
         }
         public override EntityStates.InterruptPriority GetMinimumInterruptPriority()
         {

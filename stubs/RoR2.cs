@@ -12,6 +12,7 @@ using RoR2.Audio;
 using RoR2.Skills;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using Object = UnityEngine.Object;
 
@@ -603,6 +604,8 @@ namespace EntityStates
         public virtual void FixedUpdate() { fixedAge += Time.fixedDeltaTime; }
         public virtual void Update() { }
         public virtual InterruptPriority GetMinimumInterruptPriority() { return InterruptPriority.Any; }
+        public virtual void OnSerialize(NetworkWriter writer) { }
+        public virtual void OnDeserialize(NetworkReader reader) { }
         public static void Destroy(Object obj) { Object.Destroy(obj); }
 
         protected Animator GetModelAnimator() { return GetComponent<ModelLocator>().modelTransform.GetComponent<Animator>(); }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using RoR2;
 using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
 
 // The engine stand-in is one scene per process, so the tests take turns.
@@ -111,6 +112,19 @@ public class XerathTests
         Assert.Equal(0, Skills.secondary.stock);
         Play("wait 5");
         Assert.Equal(1, Skills.secondary.stock);
+
+        // Another client builds the cast anew from what the caster's client sends, and blasts the same spot.
+        System.Type cast = typeof(Xerath.MainPlugin).Assembly.GetType("Xerath.SecondaryCast");
+        var sent = (EntityStates.EntityState)System.Activator.CreateInstance(cast);
+        cast.GetField("firePosition").SetValue(sent, new Vector3(10, 0, 20));
+        var writer = new NetworkWriter();
+        sent.OnSerialize(writer);
+        var received = (EntityStates.EntityState)System.Activator.CreateInstance(cast);
+        received.OnDeserialize(new NetworkReader(writer.ToArray()));
+        EntityStateMachine.FindByCustomName(host.body, "Slide").SetNextState(received);
+        Play("wait 0.5");
+        Assert.Equal("effect XerathBlastImpactEffect at (10, 0, 20) scale 12", Line("effect XerathBlastImpactEffect"));
+        Assert.StartsWith("blast attack at (10, 0, 20) ", Line("blast attack"));
     }
 
     [Fact]
