@@ -120,7 +120,7 @@ public class XerathTests
         var writer = new NetworkWriter();
         sent.OnSerialize(writer);
         var received = (EntityStates.EntityState)System.Activator.CreateInstance(cast);
-        received.OnDeserialize(new NetworkReader(writer.ToArray()));
+        received.OnDeserialize(new NetworkReader(writer));
         EntityStateMachine.FindByCustomName(host.body, "Slide").SetNextState(received);
         Play("wait 0.5");
         Assert.Equal("effect XerathBlastImpactEffect at (10, 0, 20) scale 12", Line("effect XerathBlastImpactEffect"));
